@@ -11,7 +11,7 @@ using Random = UnityEngine.Random;
 public class GameTests {
     static ManagerScript Manager { get { return GameObject.Find ("GameManager").GetComponent<ManagerScript> (); } }
 
-    static void Play (int seed = 2) {
+    static void Play (int seed = 9) {
         Level.Build ();
         Random.InitState (seed);
     }
@@ -88,5 +88,207 @@ public class GameTests {
         Play ();
         Assert.Equal ("quit", Run ("3 Cancel"));
         Assert.Equal (1, Time.frameCount);
+    }
+
+    [Fact]
+    public void RunningMovesThePlayerAndTurnsItWithItsGun () {
+        Play ();
+        Run ("30 Horizontal=1");
+        Assert.Equal (-7.5f, X (Level.Player), 3);
+        Assert.Contains (" left gun=Pistol", Run ("1 Horizontal=-1"));
+        Assert.True (X (Level.Player.GetComponentInChildren<Weapon> ().gameObject) < X (Level.Player));
+    }
+
+    [Fact]
+    public void ALongerJumpRisesHigherAndThePlayerLandsAndStands () {
+        Play ();
+        float tap = Peak ("Jump", 1);
+        float hold = Peak ("Jump", 15);
+        Assert.InRange (tap, 0.01f, hold / 4);
+        Run ("30");
+        Assert.Equal (0, Y (Level.Player), 3);
+    }
+
+    [Fact]
+    public void JumpInMidAirDoesNothing () {
+        float[] heights = new float[2];
+        for (int i = 0; i < 2; i++) {
+            Play ();
+            Level.Player.transform.position = new Vector3 (-3, 0, 0);
+            Run ("20 Horizontal=1");
+            Run (i == 0 ? "5" : "5 Jump");
+            heights[i] = Y (Level.Player);
+        }
+        Assert.True (heights[0] < 0);
+        Assert.Equal (heights[0], heights[1]);
+    }
+
+    [Fact]
+    public void TheUndersideOfThePlatformStopsTheRise () {
+        Play ();
+        Run ("60 Horizontal=1");
+        Assert.Equal (3, Peak ("Jump", 15), 3);
+        // The fall starts at the ceiling, so the jump is over well before an open one would be.
+        Assert.InRange (Time.time, 1.5f, 2.2f);
+    }
+
+    [Fact]
+    public void EnemiesWalkTurnAtWallsFallThroughThePitAndComeBackFasterUpToTheTopSpeed () {
+        Play ();
+        Until (() => Enemies ().Length > 0);
+        GameObject enemy = Enemies ()[0];
+        List<float> speeds = new List<float> ();
+        while (speeds.Count < 4) {
+            Until (() => Y (enemy) < -2);
+            Until (() => Y (enemy) > 6);
+            Assert.Equal (0, X (enemy), 3);
+            Run ("2");
+            float x = X (enemy);
+            Run ("6");
+            speeds.Add (Math.Abs (X (enemy) - x) * 10);
+        }
+        Assert.Equal (new[] { 10f, 15f, 20f, 20f }, speeds.ConvertAll (v => (float) Math.Round (v, 3)));
+    }
+
+    [Theory]
+    [InlineData (9, "storedNormalEnemies")]
+    [InlineData (4, "storedTankEnemies")]
+    public void KilledEnemiesGoBackToTheirOwnPools (int seed, string pool) {
+        Play (seed);
+        Until (() => Enemies ().Length > 0);
+        GameObject enemy = Enemies ()[0];
+        Run ("1");
+        enemy.GetComponent<Movement> ().dealDamage (10, new Vector3 (1, 0, 0));
+        Until (() => !enemy.activeSelf);
+        Assert.Contains (enemy, Field<Queue<GameObject>> (Manager, pool));
+    }
+
+    [Fact]
+    public void ThePistolFiresOnceAPressAndNotBeforeItsDelay () {
+        Play ();
+        Run ("1");
+        Run ("5 Fire1");
+        Assert.Single (Shots ());
+        Run ("1");
+        Run ("1 Fire1");
+        Assert.Single (Shots ());
+        Run ("12");
+        Run ("1 Fire1");
+        Assert.Equal (2, Shots ().Length);
+    }
+
+    [Fact]
+    public void TheMachineGunFiresWhileFireIsHeld () {
+        Play ();
+        Run ("1");
+        Give ("MachineGun");
+        Run ("30 Fire1");
+        Assert.Equal (5, Shots ().Length);
+    }
+
+    [Fact]
+    public void BulletsFlyTheWayThePlayerFacesAndArePooledOnAWallOrWhenTheirTimeRunsOut () {
+        Play ();
+        Run ("1 Horizontal=-1");
+        Run ("1 Fire1");
+        GameObject shot = Shots ()[0];
+        float x = X (shot);
+        Run ("3");
+        Assert.True (X (shot) < x);
+        Run ("5");
+        Assert.False (shot.activeSelf);
+        Assert.Contains (shot, Manager.getNBulletStore ());
+        Run ("20 Horizontal=1");
+        Run ("1 Fire1");
+        Assert.Same (shot, Assert.Single (Shots ()));
+        Run ("29");
+        Assert.True (X (shot) > x);
+        Run ("1");
+        Assert.False (shot.activeSelf);
+    }
+
+    [Theory]
+    [InlineData (9, 2)]
+    [InlineData (4, 4)]
+    public void AnEnemyFliesOffAndIsPooledOnceBulletsTakeItsHealth (int seed, int hits) {
+        Play (seed);
+        Until (() => Enemies ().Length > 0);
+        GameObject enemy = Enemies ()[0];
+        for (int i = 0; i < hits; i++) {
+            Assert.True (enemy.GetComponent<Movement> ().getAlive ());
+            Run ("20");
+            enemy.transform.position = new Vector3 (-7, 0, 0);
+            Run ("1 Fire1");
+            Run ("5");
+        }
+        Assert.False (enemy.GetComponent<Movement> ().getAlive ());
+        Until (() => !enemy.activeSelf);
+        Assert.Empty (Shots ());
+    }
+
+    [Fact]
+    public void ARocketBlastThrowsOffTheEnemiesWithinFiveUnitsAndTheRocketIsPooled () {
+        Play (3);
+        Run ("1");
+        Give ("Bazooka");
+        Until (() => Enemies ().Length == 4);
+        GameObject[] enemies = Enemies ();
+        enemies[0].transform.position = new Vector3 (-6, 0, 0);
+        enemies[1].transform.position = new Vector3 (-3, 0, 0);
+        Run ("1 Fire1");
+        GameObject rocket = Shots ()[0];
+        Until (() => !rocket.activeSelf);
+        Assert.Contains (rocket, Manager.getRPGStore ());
+        Until (() => !enemies[0].activeSelf && !enemies[1].activeSelf);
+        Assert.True (enemies[2].activeSelf && enemies[3].activeSelf);
+    }
+
+    [Fact]
+    public void WalkingIntoTheCrateSwapsTheGunScoresFloatsItsNameAndDropsANewCrate () {
+        Play ();
+        Until (() => Level.Crate.GetComponent<Rigidbody> ().isKinematic);
+        Assert.Equal (0.5f, Y (Level.Crate), 3);
+        string gun = Level.Crate.GetComponent<Pickup> ().getPickup ().name;
+        Level.Player.transform.position = new Vector3 (6, 0, 0);
+        string status = Run ("30 Horizontal=1");
+        Assert.Contains ("gun=" + gun, status);
+        Assert.Contains ("text=" + gun + "@", status);
+        Assert.EndsWith ("gui=1", status);
+        Assert.True (Y (Level.Text) > 1);
+        Assert.InRange (X (Level.Crate), -11.5f, -6.5f);
+        Until (() => Level.Crate.GetComponent<Rigidbody> ().isKinematic);
+        Assert.Equal (0.5f, Y (Level.Crate), 3);
+        Until (() => X (Level.Text) == 200);
+    }
+
+    [Theory]
+    [InlineData ("")]
+    [InlineData ("Horizontal=1")]
+    public void AnEnemysTouchKillsThePlayerWhoFliesOffAndGameOverOffersExit (string input) {
+        Play ();
+        Assert.Contains ("gui=Game Over | Score: 0 | New Game | Exit Game", Touch (input));
+        Until (() => !Level.Player.activeSelf);
+        Assert.Equal ("quit", Run ("click Exit Game"));
+    }
+
+    [Fact]
+    public void FallingIntoTheGoalEndsTheRound () {
+        Play ();
+        Level.Player.transform.position = new Vector3 (-3, 0, 0);
+        Assert.Contains ("gui=Game Over", Run ("60 Horizontal=1"));
+    }
+
+    [Fact]
+    public void NewGameStartsTheRoundAfresh () {
+        Play ();
+        Run ("1");
+        Give ("Magnum");
+        Touch ("");
+        string status = Run ("click New Game");
+        Assert.Contains ("player=(-10.0,0.0) right gun=Pistol", status);
+        Assert.Contains ("enemies=-", status);
+        Assert.False (Level.Crate.GetComponent<Rigidbody> ().isKinematic);
+        Assert.Equal (0, Manager.getScore ());
+        Assert.EndsWith ("gui=0", Run ("1"));
     }
 }
