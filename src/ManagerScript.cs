@@ -132,6 +132,7 @@ public class ManagerScript : MonoBehaviour {
 
     public void newGame () {
         currentState = gameState.inPlay;
+        hd.updateState (currentState);
         // Every active enemy is returned to its pool by name before the list is cleared.
         for (int i = 0; i < activeNormalEnemies.Count; i++) {
             killEnemy (activeNormalEnemies[i], activeNormalEnemies[i].name);
@@ -154,7 +155,7 @@ public class ManagerScript : MonoBehaviour {
     /// <summary>
     /// Both player death and reaching the goal end the round here.
     /// </summary>
-    public void gameOver () { currentState = gameState.gameOver; }
+    public void gameOver () { currentState = gameState.gameOver; hd.updateState (currentState); }
 
     // Pick the type and number of enemies to spawn
     private void spawnSelector () {

@@ -88,7 +88,9 @@ public class Movement : MonoBehaviour {
         health = maxHealth;
         forwardSpeed = startingForwardSpeed;
         alive = true;
+        enabled = true;
         GetComponent<Collider> ().enabled = true;
+        GetComponent<CharacterController> ().detectCollisions = true;
     }
 
     /* Return the enemy to its starting position

@@ -42,10 +42,16 @@ public class GameTests {
         Run ("1");
     }
 
+    // The first enemy of the wave, once it has started.
+    static GameObject FirstEnemy () {
+        Until (() => Enemies ().Length > 0);
+        Run ("1");
+        return Enemies ()[0];
+    }
+
     // Puts the first enemy of the wave next to the player, walking toward it, and runs a frame.
     static string Touch (string input) {
-        Until (() => Enemies ().Length > 0);
-        GameObject enemy = Enemies ()[0];
+        GameObject enemy = FirstEnemy ();
         enemy.transform.position = new Vector3 (-8.95f, 0, 0);
         enemy.GetComponent<Movement> ().setRotation (1);
         return Run ("1 " + input);
@@ -135,8 +141,7 @@ public class GameTests {
     [Fact]
     public void EnemiesWalkTurnAtWallsFallThroughThePitAndComeBackFasterUpToTheTopSpeed () {
         Play ();
-        Until (() => Enemies ().Length > 0);
-        GameObject enemy = Enemies ()[0];
+        GameObject enemy = FirstEnemy ();
         List<float> speeds = new List<float> ();
         while (speeds.Count < 4) {
             Until (() => Y (enemy) < -2);
@@ -155,9 +160,7 @@ public class GameTests {
     [InlineData (4, "storedTankEnemies")]
     public void KilledEnemiesGoBackToTheirOwnPools (int seed, string pool) {
         Play (seed);
-        Until (() => Enemies ().Length > 0);
-        GameObject enemy = Enemies ()[0];
-        Run ("1");
+        GameObject enemy = FirstEnemy ();
         enemy.GetComponent<Movement> ().dealDamage (10, new Vector3 (1, 0, 0));
         Until (() => !enemy.activeSelf);
         Assert.Contains (enemy, Field<Queue<GameObject>> (Manager, pool));
@@ -212,8 +215,7 @@ public class GameTests {
     [InlineData (4, 4)]
     public void AnEnemyFliesOffAndIsPooledOnceBulletsTakeItsHealth (int seed, int hits) {
         Play (seed);
-        Until (() => Enemies ().Length > 0);
-        GameObject enemy = Enemies ()[0];
+        GameObject enemy = FirstEnemy ();
         for (int i = 0; i < hits; i++) {
             Assert.True (enemy.GetComponent<Movement> ().getAlive ());
             Run ("20");
@@ -290,5 +292,28 @@ public class GameTests {
         Assert.False (Level.Crate.GetComponent<Rigidbody> ().isKinematic);
         Assert.Equal (0, Manager.getScore ());
         Assert.EndsWith ("gui=0", Run ("1"));
+    }
+
+    [Fact]
+    public void TheScoreLabelGivesWayToGameOverAndComesBackWithNewGame () {
+        Play ();
+        Assert.EndsWith ("gui=Game Over | Score: 0 | New Game | Exit Game", Touch (""));
+        Run ("click New Game");
+        Assert.EndsWith ("gui=0", Run ("1"));
+    }
+
+    [Fact]
+    public void AnEnemyThrownByABlastWalksAgainWhenALaterWaveReusesIt () {
+        Play ();
+        Run ("1");
+        Give ("Bazooka");
+        GameObject enemy = FirstEnemy ();
+        enemy.transform.position = new Vector3 (-6, 0, 0);
+        Run ("1 Fire1");
+        Until (() => !enemy.activeSelf);
+        Until (() => enemy.activeSelf);
+        // It walks into the pit and, met by the Goal again, comes back at the spawn point.
+        Until (() => Y (enemy) < -2);
+        Until (() => Y (enemy) > 6);
     }
 }
