@@ -37,8 +37,8 @@ public static class Program {
         }
         foreach (string word in words.Skip (1)) {
             string[] axis = word.Split ('=');
-            if (axis.Length == 2) {
-                Input.axes[axis[0]] = float.Parse (axis[1], CultureInfo.InvariantCulture);
+            if (axis.Length == 2 && float.TryParse (axis[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value)) {
+                Input.axes[axis[0]] = value;
             } else {
                 Input.held.Add (word);
             }
@@ -50,7 +50,7 @@ public static class Program {
         return Application.quitting ? "quit" : Status ();
     }
 
-    public static string Status () {
+    static string Status () {
         Weapon gun = Level.Player.GetComponentInChildren<Weapon> ();
         TextMesh text = Level.Text.GetComponent<TextMesh> ();
         return "t=" + Time.time.ToString ("0.00", CultureInfo.InvariantCulture) + " camera=" + Round (Camera.main.transform.position.z)
