@@ -61,6 +61,7 @@ public class GameTests {
     static float Peak (string input, int frames) {
         float peak = 0;
         for (int i = 0; i < frames || Y (Level.Player) > 0.001f; i++) {
+            Assert.True (i < 600, "never landed");
             Run (i < frames ? "1 " + input : "1");
             peak = Math.Max (peak, Y (Level.Player));
         }
