@@ -90,10 +90,12 @@ public class FirstPersonController : MonoBehaviour {
      * to remove them from the scene.
      */
     public IEnumerator killForce () {
+        // A player already dying keeps its one death motion.
+        if (!alive) { yield break; }
         alive = false;
         Vector3 target = new Vector3 (transform.position.x + 2, 0, 5);
-        if (this.transform.rotation.y > 90 && this.transform.rotation.y < 270) {
-            target.x *= -1;
+        if (this.transform.rotation.eulerAngles.y > 90 && this.transform.rotation.eulerAngles.y < 270) {
+            target.x = transform.position.x - 2;
         }
         verticalVelocity = 5;
         float hSpeed = 0.0f;

@@ -134,7 +134,7 @@ public class ManagerScript : MonoBehaviour {
         currentState = gameState.inPlay;
         hd.updateState (currentState);
         // Every active enemy is returned to its pool by name before the list is cleared.
-        for (int i = 0; i < activeNormalEnemies.Count; i++) {
+        for (int i = activeNormalEnemies.Count - 1; i >= 0; i--) {
             killEnemy (activeNormalEnemies[i], activeNormalEnemies[i].name);
         }
         activeNormalEnemies.Clear ();
@@ -229,6 +229,7 @@ public class ManagerScript : MonoBehaviour {
             storedNormalEnemies.Enqueue (enemy);
         }
 
+        activeNormalEnemies.Remove (enemy);
         enemy.transform.position = new Vector3 (100, 100, 0);
         enemy.SetActive (false);
     }
@@ -313,7 +314,7 @@ public class ManagerScript : MonoBehaviour {
 
     public Queue<GameObject> getBulletStore (GameObject o) {
         // Only a bullet at the head of the normal pool is recognised; anything else gets null.
-        if (storedNormalBullets.Peek () == o) {
+        if (storedNormalBullets.Count > 0 && storedNormalBullets.Peek () == o) {
             return storedNormalBullets;
         }
         return null;

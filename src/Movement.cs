@@ -98,6 +98,7 @@ public class Movement : MonoBehaviour {
      */
     private void respawn () {
         transform.position = spawnPos;
+        vSpeed = 0;
         forwardSpeed += startingForwardSpeed;
         if (forwardSpeed > maxForwardSpeed) {
             forwardSpeed = maxForwardSpeed;
@@ -117,6 +118,8 @@ public class Movement : MonoBehaviour {
      * the enemy once they are sufficiently far from the player.
      */
     public IEnumerator killForce (float killDir) {
+        // An enemy already dying keeps its one death motion.
+        if (!alive) { yield break; }
         alive = false;
         // The target is 2 units opposite the x of the hit normal, so the body flies away from the
         // hit side toward z = 5.

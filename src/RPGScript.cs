@@ -72,9 +72,10 @@ public class RPGScript : Bullet
     }
     void finishDet()
     {
-        // Resetting the scale before pooling lets the next detonation grow from the small size
-        // again.
+        // Resetting the scale and the nudge before pooling lets the next detonation grow from the
+        // small size again, in the same place.
         sphere.transform.localScale = startingSize;
+        sphere.transform.position -= trigMove;
         ms.storeRPG(gameObject);
     }
     public override void storeBullet()

@@ -43,8 +43,7 @@ public abstract class Weapon : MonoBehaviour
         if (storedBullets.Count > 0)
         {
             b = storedBullets.Dequeue();
-            // Pooled bullets spawn at the weapon position without bulletOffset, unlike new ones.
-            b.transform.position = transform.position;
+            b.transform.position = transform.position + bulletOffset * facing;
             b.SetActive(true);
             b.GetComponent<Bullet>().setActive(true);
             b.GetComponent<Bullet>().setTTLTimer();

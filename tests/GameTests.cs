@@ -225,6 +225,12 @@ public class GameTests {
             Run ("5");
         }
         Assert.False (enemy.GetComponent<Movement> ().getAlive ());
+        // A further hit while it falls away does not throw it up again.
+        Run ("40");
+        float y = Y (enemy);
+        enemy.GetComponent<Movement> ().dealDamage (1, new Vector3 (1, 0, 0));
+        Run ("1");
+        Assert.True (Y (enemy) < y);
         Until (() => !enemy.activeSelf);
         Assert.Empty (Shots ());
     }
@@ -265,11 +271,16 @@ public class GameTests {
     }
 
     [Theory]
-    [InlineData ("")]
-    [InlineData ("Horizontal=1")]
-    public void AnEnemysTouchKillsThePlayerWhoFliesOffAndGameOverOffersExit (string input) {
+    [InlineData ("", 0)]
+    [InlineData ("Horizontal=1", 0)]
+    [InlineData ("", 180)]
+    public void AnEnemysTouchKillsThePlayerWhoFliesOffAndGameOverOffersExit (string input, float facing) {
         Play ();
+        Level.Player.transform.rotation = Quaternion.Euler (0, facing, 0);
         Assert.Contains ("gui=Game Over | Score: 0 | New Game | Exit Game", Touch (input));
+        // It flies off at one speed, even while the enemy walks on into it.
+        Run ("8");
+        Assert.InRange (Level.Player.transform.position.z, 1, 1.5f);
         Until (() => !Level.Player.activeSelf);
         Assert.Equal ("quit", Run ("click Exit Game"));
     }
@@ -286,6 +297,10 @@ public class GameTests {
         Play ();
         Run ("1");
         Give ("Magnum");
+        GameObject killed = FirstEnemy ();
+        killed.GetComponent<Movement> ().dealDamage (10, new Vector3 (1, 0, 0));
+        Until (() => !killed.activeSelf);
+        Until (() => Enemies ().Length == 2);
         Touch ("");
         string status = Run ("click New Game");
         Assert.Contains ("player=(-10.0,0.0) right gun=Pistol", status);
@@ -293,6 +308,8 @@ public class GameTests {
         Assert.False (Level.Crate.GetComponent<Rigidbody> ().isKinematic);
         Assert.Equal (0, Manager.getScore ());
         Assert.EndsWith ("gui=0", Run ("1"));
+        // An enemy killed before the New Game is pooled once, not again.
+        Assert.Single (Field<Queue<GameObject>> (Manager, "storedNormalEnemies"), e => e == killed);
     }
 
     [Fact]

@@ -46,6 +46,17 @@ namespace UnityEngine {
 
         public static Quaternion Euler (Vector3 euler) { return Euler (euler.x, euler.y, euler.z); }
 
+        // Degrees from 0 to 360 about x, y and z, undoing Euler.
+        public Vector3 eulerAngles {
+            get {
+                return new Vector3 (Degrees (Math.Asin (Math.Clamp (2 * (w * x - y * z), -1f, 1f))),
+                    Degrees (Math.Atan2 (2 * (x * z + w * y), 1 - 2 * (x * x + y * y))),
+                    Degrees (Math.Atan2 (2 * (x * y + w * z), 1 - 2 * (x * x + z * z))));
+            }
+        }
+
+        static float Degrees (double radians) { return (float) ((radians * 180 / Math.PI + 360) % 360); }
+
         public static Quaternion Inverse (Quaternion q) { return new Quaternion (-q.x, -q.y, -q.z, q.w); }
 
         static Quaternion Turn (Vector3 axis, float degrees) {
