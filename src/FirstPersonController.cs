@@ -152,9 +152,8 @@ public class FirstPersonController : MonoBehaviour {
     private void switchToWeapon (GameObject newWeapon) {
         // The old gun is destroyed first, so the player only ever holds one gun child.
         Destroy (weapon);
-        GameObject newGun = (GameObject) Instantiate (newWeapon, this.transform.position + this.transform.rotation * weaponOffset, transform.rotation);
-        weapon = newGun;
-        newGun.transform.parent = this.transform;
+        weapon = Instantiate (newWeapon, this.transform.position + this.transform.rotation * weaponOffset, transform.rotation);
+        weapon.transform.parent = this.transform;
     }
 
     private void OnTriggerEnter (Collider other) {

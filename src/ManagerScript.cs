@@ -197,7 +197,7 @@ public class ManagerScript : MonoBehaviour {
                     enemy.transform.position = spawnPoint.transform.position;
                     enemy.SetActive (true);
                 } else {
-                    enemy = (GameObject) Instantiate (enemyPrefab, spawnPoint.transform.position, Quaternion.identity);
+                    enemy = Instantiate (enemyPrefab, spawnPoint.transform.position, Quaternion.identity);
                 }
             } else {
                 if (storedTankEnemies.Count > 0) {
@@ -205,7 +205,7 @@ public class ManagerScript : MonoBehaviour {
                     enemy.transform.position = spawnPoint.transform.position;
                     enemy.SetActive (true);
                 } else {
-                    enemy = (GameObject) Instantiate (tankEnemyPrefab, spawnPoint.transform.position, Quaternion.identity);
+                    enemy = Instantiate (tankEnemyPrefab, spawnPoint.transform.position, Quaternion.identity);
                 }
             }
 
