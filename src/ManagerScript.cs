@@ -230,7 +230,7 @@ public class ManagerScript : MonoBehaviour {
         }
 
         activeNormalEnemies.Remove (enemy);
-        enemy.transform.position = new Vector3 (100, 100, 0);
+        enemy.transform.position = offScreen;
         enemy.SetActive (false);
     }
 
